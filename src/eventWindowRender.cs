@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class eventWindowRender : MonoBehaviour
+{
+    string header;
+    string HeaderText;
+    void Start()
+    {
+        HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>().text;
+    }
+
+    public void updateText(string eventType, int amount)
+    {
+        
+        // Only "GiveDrinks" sets a header. Other types reuse the previous header, which is null
+        // before the first one.
+        if (eventType == "GiveDrinks")
+        {
+            header = "Give " + amount + " drinks to a player.";
+             
+        }
+        HeaderText = header;
+    }
+}
