@@ -538,6 +538,7 @@ public class EventHandler : NetworkBehaviour
     [TargetRpc]
     void TargetShowWindow(NetworkConnection target, string eventType, int amount, string input, string input2)
     {
+        if (target != NetworkServer.localConnection) return;
         if (viewManager == null)
         {
             viewManager = FindObjectOfType<ViewManager>();
@@ -763,6 +764,8 @@ public class EventHandler : NetworkBehaviour
 
     void ProcessTurnEnd ()
     {
+        if (!theLady) theLady = FindObjectOfType<TheLadyScript>();
+        if (!statistics) statistics = FindObjectOfType<Statistics>();
         lobby.SetNextPlayer();
         if (!maneeriSlapper)
         {
@@ -781,6 +784,7 @@ public class EventHandler : NetworkBehaviour
     [ClientRpc]
     void RpcShowGameOverScreen(List<PlayerStats> playerStats)
     {
+        if (!viewManager) viewManager = FindObjectOfType<ViewManager>();
         viewManager.ShowGameOverScreen(playerStats);
     }
 
@@ -1424,6 +1428,7 @@ public class EventHandler : NetworkBehaviour
     [TargetRpc]
     private void TargetStartTimer(NetworkConnection playerConn)
     {
+        if (playerConn != NetworkServer.localConnection) return;
         if (viewManager == null)
         {
             viewManager = FindObjectOfType<ViewManager>();
@@ -1745,6 +1750,7 @@ public class EventHandler : NetworkBehaviour
     [TargetRpc]
     void TargetGiveWaterfallStartButton(NetworkConnection target)
     {
+        if (target != NetworkServer.localConnection) return;
         waterfall.giveStartButton();
     }
 
@@ -1804,6 +1810,7 @@ public class EventHandler : NetworkBehaviour
     [TargetRpc]
     public void TargetWaterfallNextPlayer(NetworkConnection target)
     {
+        if (target != NetworkServer.localConnection) return;
         waterfall.nextPlayerInTurn();
     }
 
@@ -2033,17 +2040,4 @@ public class EventHandler : NetworkBehaviour
             currentTime += Time.deltaTime;
         }
     }
-}
-
-[System.Serializable]
-public struct EventPlayerInfo
-{
-    public uint playerId;
-    public string playerName;
-    public string guid;
-    public bool completed;
-    public string suit;
-    public uint targetPlayer;
-    public int votesReceived;
-    public bool agreed;
 }

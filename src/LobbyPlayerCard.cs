@@ -91,6 +91,7 @@ public class LobbyPlayerCard : MonoBehaviour
         if(result)
         {
             currentPortraitIndex = portraitNum;
+            currentPortrait = portraitNum;
             selectButton.SetActive(false);
             editButton.SetActive(true);
             nextButton.SetActive(false);
@@ -178,8 +179,7 @@ public class LobbyPlayerCard : MonoBehaviour
 
         for(int i = 0; i < list.Count; i++)
         {
-            // currentPortrait stays 99 here, so only players without a portrait are left off the
-            // reserved list.
+            // The player's own portrait (currentPortrait) is left off the reserved list.
             if(list[i].portraitNumber != currentPortrait) // All portraits are not this players current portrait
             {
                 reservedPortraits.Add(list[i].portraitNumber);

@@ -22,6 +22,7 @@ public class PlayerManager : NetworkBehaviour
 	public int turnNumber; // player turn number in game. For Cuplle/Kingcup etc.
 
 	[SerializeField] [SyncVar] private string playerName;
+	public string NetworkplayerName { get => playerName; set => playerName = value; }
 	private string playerGuid;
 	public UILobby lobby;
 	private Maneeri maneeri;

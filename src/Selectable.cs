@@ -10,6 +10,8 @@ public class Selectable : NetworkBehaviour
     [SyncVar] public string suit;
     [SyncVar] public string cardName;
     [SyncVar] public string valueString;
+    public bool NetworkfaceUp { get => faceUp; set => faceUp = value; }
+    public string NetworkcardName { get => cardName; set => cardName = value; }
 
     /// <summary>
     /// Card names are one suit character followed by the value, e.g. "H10" gives suit "H" and value

@@ -200,6 +200,27 @@ public class UILobby : NetworkBehaviour
         }
         return true;
     }
+
+    /// <summary>
+    /// This function updates the lobby card, the start button and the player's Maneeri when the player list changes
+    /// </summary>
+    public void HandleLobbyPlayersStateChanged(SyncList<PlayerData>.Operation op, int index, PlayerData oldItem, PlayerData newItem)
+    {
+        if ((op != SyncList<PlayerData>.Operation.OP_ADD && op != SyncList<PlayerData>.Operation.OP_SET) || index >= lobbyPlayerCards.Length)
+        {
+            return;
+        }
+        lobbyPlayerCards[index].UpdatePlayerCard(newItem);
+        startGameButton.interactable = IsEveryoneReady();
+        foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
+        {
+            if (player.GetComponent<NetworkIdentity>().netId == newItem.playerId)
+            {
+                player.GetComponentInChildren<Maneeri>(true).UpdateCounter(newItem.counter8);
+                break;
+            }
+        }
+    }
     
     /// <summary>
     /// This function adds a new player to the playerList when a new player joins, if the game still hasn't started, or refreshes the player status 
@@ -337,6 +358,7 @@ public class UILobby : NetworkBehaviour
     [TargetRpc]
     void TargetGiveAccessToPortrait(NetworkConnection conn, int i)
     {
+        if (conn != NetworkServer.localConnection) return;
         lobbyPlayerCards[i].GetComponent<LobbyPlayerCard>().GiveControls();
     }
 
@@ -876,6 +898,7 @@ public class UILobby : NetworkBehaviour
     [TargetRpc]
     void TargetPortraitResponse(NetworkConnection conn, int portraitNum, int currentPlayer, bool result)
     {
+        if (conn != NetworkServer.localConnection) return;
         lobbyPlayerCards[currentPlayer].PortraitChanged(portraitNum, result);
     }
     /// <summary>

@@ -3,10 +3,10 @@ using UnityEngine.UI;
 public class eventWindowRender : MonoBehaviour
 {
     string header;
-    string HeaderText;
+    Text HeaderText;
     void Start()
     {
-        HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>().text;
+        HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>();
     }
 
     public void updateText(string eventType, int amount)
@@ -19,6 +19,10 @@ public class eventWindowRender : MonoBehaviour
             header = "Give " + amount + " drinks to a player.";
              
         }
-        HeaderText = header;
+        if (HeaderText == null)
+        {
+            HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>();
+        }
+        HeaderText.text = header;
     }
 }

@@ -8,7 +8,6 @@ public class playerSelectButton : MonoBehaviour
     public int PlayerId;
     void Start()
     {
-        setPlayer(1,"Robin");
     }
 
     void Update()
