@@ -137,8 +137,11 @@ public class Driver
         foreach (var f in Object.FindObjectsOfType<InputField>()) Add(f, "[" + f.text + "]");
         var lobby = Object.FindObjectOfType<UILobby>();
         if (lobby)
-            foreach (var p in lobby.playerList)
-                screen["player " + p.playerId] = p.playerName + (p.isActive ? "" : " (inactive)") + (p.isReady ? " ready" : "") + (p.isLady ? " lady" : "");
+            for (var i = 0; i < lobby.playerList.Count; i++)
+            {
+                var p = lobby.playerList[i];
+                screen["player " + p.playerId] = p.playerName + (p.isActive ? "" : " (inactive)") + (p.isReady ? " ready" : "") + (p.isLady ? " lady" : "") + (lobby.playerTurn == i ? " (turn)" : "");
+            }
         return screen;
     }
 

@@ -169,8 +169,8 @@ public static partial class Scenes
             Btn("Next", cardObject.transform, "Next", card.NextPortrait);
             Btn("Previous", cardObject.transform, "Previous", card.PreviousPortrait);
             Btn("Select", cardObject.transform, "Select", card.SelectPortrait);
-            Label("Reserved", Obj("ReservedOverlay", cardObject.transform).transform, "Reserved");
-            Label("Ready", Obj("ReadyOverlay", cardObject.transform).transform, "Ready");
+            Label("ReservedText", Obj("ReservedOverlay", cardObject.transform).transform, "Reserved");
+            Label("ReadyText", Obj("ReadyOverlay", cardObject.transform).transform, "Ready");
             Set(card, "playerBackground", cardObject);
             Set(card, "playerNameText", name.gameObject);
             card.defaultSprite = blank;
