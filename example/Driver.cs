@@ -45,17 +45,29 @@ public class Driver
     }
 
     /// <summary>
-    /// Clicks an object by name or a button by its label: a Button runs onClick when it is
-    /// interactable; anything else gets the mouse at its position.
+    /// Clicks an object by name or a button by its label ("SnitchTargets/Bob": within an object):
+    /// a Button runs onClick when it is interactable; anything else gets the mouse at its position.
     /// </summary>
     public void Click(string nameOrLabel)
     {
-        var go = Find(nameOrLabel) ?? Object.FindObjectsOfType<Button>().FirstOrDefault(b => Label(b) == nameOrLabel)?.gameObject;
+        var cut = nameOrLabel.LastIndexOf('/');
+        var within = cut < 0 ? null : Find(nameOrLabel.Substring(0, cut));
+        var label = nameOrLabel.Substring(cut + 1);
+        var go = Find(nameOrLabel) ?? Object.FindObjectsOfType<Button>()
+            .FirstOrDefault(b => Label(b) == label && (cut < 0 || within != null && Descendants(within.transform).Contains(b.transform)))?.gameObject;
         if (go == null) throw new ArgumentException("nothing to click named " + nameOrLabel);
         var button = go.GetComponent<Button>();
         if (button != null)
         {
-            if (button.interactable && button.enabled) button.onClick.Invoke();
+            // The event system logs an exception in a listener, as Unity's does.
+            try
+            {
+                if (button.interactable && button.enabled) button.onClick.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
         else
         {

@@ -69,7 +69,7 @@ public static partial class Scenes
         }
         Btn("KingRulesButton", basicUI, "King rules", uiButtons.OpenKingRules);
         Btn("BasicRulesButton", basicUI, "Basic rules", uiButtons.OpenBasicRules);
-        Btn("SnitchButton", basicUI, "Snitch", snitchButton.OpenSnitchWindow);
+        Btn("SnitchButton", basicUI, "Snitch", uiButtons.OpenSnitchWindow);
         Btn("CloseSnitchingButton", snitching.transform, "Close snitching", snitchButton.CloseSnitchWindow);
         Btn("ResetButton", basicUI, "Reset", uiButtons.ResetScene);
 

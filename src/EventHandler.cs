@@ -1551,7 +1551,7 @@ public class EventHandler : NetworkBehaviour
                 EventEnded("Categories");
                 return;
             }
-            else if (howManyAgree == eventPlayerData.Count / 2)
+            else if (howManyAgree * 2 == eventPlayerData.Count)
             {
                 if (!revoteStarted)
                 {
@@ -1929,7 +1929,7 @@ public class EventHandler : NetworkBehaviour
                 Debug.Log("Guilty.");
                 ProcessSnitching(true);
             }
-            else if (howManyAgree == eventPlayerData.Count / 2)
+            else if (howManyAgree * 2 == eventPlayerData.Count)
             {
                 // revote
                 Debug.Log("Tie: ");

@@ -735,13 +735,15 @@ public class UILobby : NetworkBehaviour
                 
                 if (isLady)
                 {
+                    // 99 means no portrait chosen: only the crown changes.
+                    if (portraitNumber != 99)
                     player.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = ladyPortraits[portraitNumber];
                     crownTransform.gameObject.SetActive(true);
                     
                 }
                 else
                 {
-
+                    if (portraitNumber != 99)
                     player.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite = portraitList[portraitNumber];
                     crownTransform.gameObject.SetActive(false);
                 }

@@ -291,6 +291,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
+
+        /// <summary>As Unity does with an exception in a script's callback: logged, and the frame goes on.</summary>
+        public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
     }
 
     public static class Time
@@ -454,7 +457,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a life cycle method by name, private or inherited, if the component has it.</summary>
+        /// <summary>Calls a life cycle method by name, private or inherited, if the component has it; an exception is logged.</summary>
         public static void Call(Component c, string method)
         {
             var type = c.GetType();
@@ -464,12 +467,27 @@ namespace UnityEngine
                     m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 methods[(type, method)] = m;
             }
-            m?.Invoke(c, null);
+            try
+            {
+                m?.Invoke(c, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
         }
 
         internal static bool Step(Coroutine co)
         {
-            if (!co.routine.MoveNext()) return false;
+            try
+            {
+                if (!co.routine.MoveNext()) return false;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return false;
+            }
             co.resumeAt = co.routine.Current is WaitForSeconds w ? Time.time + w.seconds : Time.time + 1e-3f;
             return true;
         }
