@@ -32,11 +32,13 @@ public class RaceTests
         d.Send("Bob", "CmdPlaceBets", "S");
         Assert.False(Game.Shown("AnnouncementWindow"));
 
-        for (var i = 0; i < 47 && !Cam("Main Camera").enabled; i++)
+        var aces = Object.FindObjectsOfType<MoveAce>();
+        for (var i = 0; i < 47 && aces.All(a => a.transform.position.x < -78f); i++)
         {
             d.Click("RaceDeck");
             d.Wait(0.5f);
         }
+        Assert.False(Cam("Main Camera").enabled);
         d.Wait(2);
         Assert.True(Cam("Main Camera").enabled && Game.Shown("BasicUI"));
         var flipped = RaceCards().Select(c => c.GetComponent<Selectable>()).Where(s => s.faceUp && !s.inDeckPile).ToList();
