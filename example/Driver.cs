@@ -152,7 +152,7 @@ public class Driver
             for (var i = 0; i < lobby.playerList.Count; i++)
             {
                 var p = lobby.playerList[i];
-                screen["player " + p.playerId] = p.playerName + (p.isActive ? "" : " (inactive)") + (p.isReady ? " ready" : "") + (p.isLady ? " lady" : "") + (lobby.playerTurn == i ? " (turn)" : "");
+                screen["player " + p.playerId] = p.playerName + (p.isActive ? "" : " (inactive)") + (p.isReady ? " ready" : "") + (p.isLady ? " lady" : "") + (p.portraitNumber != 99 ? " portrait " + p.portraitNumber : "") + (lobby.playerTurn == i ? " (turn)" : "");
             }
         return screen;
     }
