@@ -119,4 +119,23 @@ public class TableTests
         Assert.Equal("1,2,3 drinks to Bob, Carol, Alice", Game.Text("EventLog"));
         Assert.Equal(new[] { 3, 1, 2 }, new[] { "Alice", "Bob", "Carol" }.Select(n => Game.Stats(n).totalDrinks));
     }
+
+    [Fact]
+    public void StatisticsCountBothWaysAndNameTheNemesisAndTheTarget()
+    {
+        Game.Started("Bob", "Carol");
+        var stats = Object.FindObjectOfType<Statistics>();
+        uint alice = Game.Player("Alice").playerId, bob = Game.Player("Bob").playerId, carol = Game.Player("Carol").playerId;
+        stats.UpdateInteractions(alice, bob, "giveDrinks", 3);
+        stats.UpdateInteractions(alice, carol, "giveDrinks", 5);
+        stats.UpdateInteractions(bob, alice, "giveVotes", 1);
+        stats.UpdateStats(alice, "rulesBroken", 2);
+        stats.UpdateStats(alice, "noSuchStat", 4);
+        var a = Game.Stats("Alice");
+        Assert.Equal((carol, carol, 0u, bob), (a.target, a.mostDrinksTo, a.nemesis, a.mostVotesFrom));
+        Assert.Equal((2, 1, 0), (a.rulesBroken, a.votesReceived, a.totalDrinks));
+        var c = Game.Stats("Carol");
+        Assert.Equal((alice, alice, 0u), (c.nemesis, c.mostDrinksFrom, c.target));
+        Assert.Equal(alice, Game.Stats("Bob").mostVotesTo);
+    }
 }
