@@ -234,7 +234,7 @@ public class HorseRace : NetworkBehaviour
     /// Fisher-Yates: each step swaps a random index from 0 to i-1 into the last unshuffled slot.
     /// </summary>
     [Server]
-    private void Shuffle<T>(List<T> list)
+    public static void Shuffle<T>(List<T> list)
     {
         System.Random rng = new System.Random();
         int i = list.Count;

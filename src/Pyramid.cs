@@ -29,7 +29,7 @@ public class Pyramid : NetworkBehaviour
         }
 
         List<string> deck = TheLadyScript.GenerateDeck();
-        TheLadyScript.Shuffle(deck);
+        HorseRace.Shuffle(deck);
 
         playerConn = conn;
         selectedCard = null;

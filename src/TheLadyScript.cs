@@ -58,7 +58,7 @@ public class TheLadyScript : NetworkBehaviour
     public void PlayCards()
     {
         List<string> deck = GenerateDeck();
-        Shuffle(deck);
+        HorseRace.Shuffle(deck);
 
         // Each card sits 0.03 further back in z than the one before, so the last dealt is on top.
         float stackZ = 0.03f;
@@ -73,22 +73,5 @@ public class TheLadyScript : NetworkBehaviour
 
         discardPileStack = 0;
         NetworkcardsLeftInDeck = 52;
-    }
-
-    /// <summary>
-    /// Fisher-Yates, as HorseRace.Shuffle.
-    /// </summary>
-    public static void Shuffle<T>(List<T> list)
-    {
-        System.Random rng = new System.Random();
-        int i = list.Count;
-        while (i > 1)
-        {
-            int k = rng.Next(i);
-            i--;
-            T tempVal = list[k];
-            list[k] = list[i];
-            list[i] = tempVal;
-        }
     }
 }
