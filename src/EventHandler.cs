@@ -765,7 +765,6 @@ public class EventHandler : NetworkBehaviour
     void ProcessTurnEnd ()
     {
         if (!theLady) theLady = FindObjectOfType<TheLadyScript>();
-        if (!statistics) statistics = FindObjectOfType<Statistics>();
         lobby.SetNextPlayer();
         if (!maneeriSlapper)
         {
@@ -784,7 +783,6 @@ public class EventHandler : NetworkBehaviour
     [ClientRpc]
     void RpcShowGameOverScreen(List<PlayerStats> playerStats)
     {
-        if (!viewManager) viewManager = FindObjectOfType<ViewManager>();
         viewManager.ShowGameOverScreen(playerStats);
     }
 
