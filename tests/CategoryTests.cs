@@ -35,13 +35,19 @@ public class CategoryTests
     }
 
     [Fact]
-    public void ARepeatedAnswerOrRunningOutOfTimeLoses()
+    public void OthersWaitForTheCategoryAndARepeatedAnswerOrRunningOutOfTimeLoses()
     {
-        var d = Named("Fruits", "Bob");
-        d.Type("EventInput", "Apple");
+        var d = Game.Started("Bob");
+        Game.TheLobby().playerTurn = 1;
+        Game.Draw(d, "C6");
+        Assert.Equal("Waiting for Bob to choose a category", Game.Text("AnnouncementText"));
+        d.Send("Bob", "CmdChooseCategory", "Fruits");
+        Assert.Equal("Bob has chosen the category Fruits", Game.Text("AnnouncementText"));
+        d.Send("Bob", "CmdGiveAnswer", "Apple");
+        Assert.Equal("Category: Fruits\nLast answer: Apple", Game.Text("Header"));
+        d.Type("EventInput", " apple ");
         d.Click("Send");
-        d.Send("Bob", "CmdGiveAnswer", " apple ");
-        Assert.StartsWith("Bob could not keep it up", Game.Text("AnnouncementText"));
+        Assert.StartsWith("Alice could not keep it up", Game.Text("AnnouncementText"));
 
         Game.TheLobby().playerTurn = 0;
         Game.Draw(d, "H6");
@@ -49,6 +55,7 @@ public class CategoryTests
         d.Click("Send");
         d.Wait(20.1f);
         Assert.StartsWith("Alice could not keep it up", Game.Text("AnnouncementText"));
+        Assert.Equal(6, Game.Stats("Alice").totalDrinks);
     }
 
     [Fact]

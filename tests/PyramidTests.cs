@@ -43,7 +43,7 @@ public class PyramidTests
         Game.Draw(d, "D10");
         d.Send("Bob", "CmdSelectCard", Object.FindObjectsOfType<PyramidCardLogic>().First(c => c.getPosition() == 1).name, "1");
         d.Send("Bob", "CmdMakePyramidChoice", "true");
-        Assert.False(Object.FindObjectsOfType<PyramidCardLogic>().Any(c => c.GetComponent<Selectable>().faceUp));
+        Assert.DoesNotContain(Object.FindObjectsOfType<PyramidCardLogic>(), c => c.GetComponent<Selectable>().faceUp);
         Play(d, Enumerable.Range(1, 15).ToArray());
         Assert.Equal("Alice earned 35 drinks. R.I.P.", Game.Text("AnnouncementText"));
 
