@@ -212,23 +212,11 @@ namespace Mirror
             Callback?.Invoke(Operation.OP_ADD, items.Count - 1, default, item);
         }
 
-        public void Insert(int index, T item)
-        {
-            items.Insert(index, item);
-            Callback?.Invoke(Operation.OP_INSERT, index, default, item);
-        }
-
         public void RemoveAt(int index)
         {
             var old = items[index];
             items.RemoveAt(index);
             Callback?.Invoke(Operation.OP_REMOVEAT, index, old, default);
-        }
-
-        public void Clear()
-        {
-            items.Clear();
-            Callback?.Invoke(Operation.OP_CLEAR, 0, default, default);
         }
 
         public IEnumerator<T> GetEnumerator() => items.GetEnumerator();

@@ -32,7 +32,7 @@ public class StartTests
         d.Click("Join");
         Assert.True(Game.Shown("NameAlert"));
         d.Type("NameInput", "Bob");
-        d.Type("AddressInput", "10.1.2.3");
+        d.Type("AddressInput", "otherhost");
         d.Click("Join");
         Assert.False(NetworkClient.active);
         Assert.True(Game.Shown("StartMenu"));
