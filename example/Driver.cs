@@ -15,11 +15,11 @@ public class Driver
     readonly Dictionary<string, NetworkConnectionToClient> remotes = new Dictionary<string, NetworkConnectionToClient>();
 
     /// <summary>A new session: fresh stand-ins, the scenes, and the start menu.</summary>
-    public Driver(int seed = 0)
+    public Driver()
     {
         Engine.Reset();
         RemoteClient.Reset();
-        UnityEngine.Random.InitState(seed);
+        UnityEngine.Random.InitState(0);
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Offline);
         Engine.Frame();
@@ -76,7 +76,7 @@ public class Driver
         Engine.Frame();
     }
 
-    static string Label(Button b) => b.GetComponentInChildren<Text>()?.text ?? b.GetComponentInChildren<TMP_Text>()?.text;
+    static string Label(Button b) => b.GetComponentInChildren<Text>()?.text;
 
     /// <summary>Types into an input field, then ends the edit.</summary>
     public void Type(string field, string text)
