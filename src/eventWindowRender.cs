@@ -4,7 +4,7 @@ public class eventWindowRender : MonoBehaviour
 {
     string header;
     Text HeaderText;
-    void Start()
+    void Awake()
     {
         HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>();
     }
@@ -18,10 +18,6 @@ public class eventWindowRender : MonoBehaviour
         {
             header = "Give " + amount + " drinks to a player.";
              
-        }
-        if (HeaderText == null)
-        {
-            HeaderText = GameObject.Find("SelectPlayerWindow").GetComponentInChildren<Text>();
         }
         HeaderText.text = header;
     }
