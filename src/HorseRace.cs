@@ -45,6 +45,7 @@ public class HorseRace : NetworkBehaviour
     private int heartPosition = 0;
     private int diamondPosition = 0;
     private int clubPosition = 0;
+    private bool raceWon = false;
 
     private GameObject AceHearts;
     private GameObject AceSpades;
@@ -86,7 +87,7 @@ public class HorseRace : NetworkBehaviour
     [Server]
     public void SetupRace()
     {
-        
+        raceWon = false;
         deck = GenerateDeck();
 
         // Shuffle must run before RaceDeal, because the deal order decides which cards become
@@ -134,6 +135,7 @@ public class HorseRace : NetworkBehaviour
         cardsInDeck.Clear();
         
         RpcResetCheckPointsAndAces();
+        raceWon = false;
 
         deck = GenerateDeck();
 
@@ -307,6 +309,9 @@ public class HorseRace : NetworkBehaviour
     [Server]
     public void CardFlip(string cardSuit)
     {
+        // Once an ace has won, further cards of this race change nothing, so the end starts once.
+        if(raceWon) return;
+
         // Clients move the ace visually, while the position counters below are kept on the server.
         RpcMoveAceForwards(cardSuit);
         
@@ -320,8 +325,6 @@ public class HorseRace : NetworkBehaviour
         {
             case "H":
                 heartPosition++;
-                // The test is for exactly 6, so the win coroutine starts once, on the card that
-                // reaches six.
                 if(heartPosition == 6)
                 {
                     string announcementText = "Hearts win!";
@@ -363,6 +366,7 @@ public class HorseRace : NetworkBehaviour
 
     IEnumerator EndRaceEvent(string cardSuit, string announcementText)
     {
+        raceWon = true;
         // The two-second delay lets the winning move show before the view switches back.
         yield return new WaitForSeconds(2f);
         RpcMoveOutOfRaceScene();

@@ -1,5 +1,6 @@
 // Issue 8: the horse race.
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -78,7 +79,11 @@ public class RaceTests
             race.CardFlip("S");
             d.Wait(0.5f);
         }
-        d.Wait(2);
+        // Cards after the win change nothing: hearts reaching six start no second end.
+        for (var i = 0; i < 6; i++) race.CardFlip("H");
+        d.Wait(3);
         Assert.Equal("Everyone got it right!", Game.Text("AnnouncementText"));
+        Assert.Single(Regex.Matches(Game.Text("EventLog"), "Race:"));
+        Assert.Equal(1, Game.TheLobby().playerTurn);
     }
 }
