@@ -765,9 +765,9 @@ public class EventHandler : NetworkBehaviour
     void ProcessTurnEnd ()
     {
         if (!theLady) theLady = FindObjectOfType<TheLadyScript>();
-        lobby.SetNextPlayer();
         if (!maneeriSlapper)
         {
+            lobby.SetNextPlayer();
             theLady.NetworkcardsLeftInDeck = theLady.cardsLeftInDeck - 1;
             eventInProgress = false;
         }
@@ -1314,7 +1314,7 @@ public class EventHandler : NetworkBehaviour
     {
         Debug.Log("Slapper started: " );
         maneeriSlapper = true;  
-        slapperInProgress = false;    
+        slapperInProgress = true;    
         for(int i = 0; i < eventPlayerData.Count; i ++)
         {
             eventPlayerData[i] = new EventPlayerInfo
@@ -1725,6 +1725,7 @@ public class EventHandler : NetworkBehaviour
     {
         RpcCancelCountdown();
         timerActive = false;
+        currentTime = 0;
     }
 
     [ClientRpc]
@@ -1756,6 +1757,7 @@ public class EventHandler : NetworkBehaviour
     public void WaterfallTurnEnded(uint playerId)
     {
         waterfallPlayersLeft -= 1;
+        RpcWaterfallTurnEnded(playerId);
 
         if (waterfallPlayersLeft <= 0)
         {
@@ -1770,8 +1772,6 @@ public class EventHandler : NetworkBehaviour
             NetworkConnection nextPlayerConenction = FindNextPlayerConnection(playerId);
             TargetWaterfallNextPlayer(nextPlayerConenction);
         }
-
-        RpcWaterfallTurnEnded(playerId);
 
     }
 

@@ -39,10 +39,13 @@ public class SlapperTests
         Assert.True(Game.Shown("SlapButton"));
         Assert.Equal(0, Game.Player("Alice").counter8);
         Assert.False(Game.Shown("Maneeri") || Game.Shown("Counter8"));
+        d.Send("Bob", "CmdFlipCard", "S5");
+        Assert.False(Driver.Find("S5").GetComponent<Selectable>().faceUp);
         d.Click("Slap!");
         d.Send("Bob", "CmdSlapperCompleted");
         Assert.Equal("Bob was the slowest. Drink 3", Game.Text("AnnouncementText"));
         Assert.Equal(51, Object.FindObjectOfType<TheLadyScript>().cardsLeftInDeck);
+        Assert.Equal(1, Game.TheLobby().playerTurn);
     }
 
     [Fact]
@@ -57,6 +60,7 @@ public class SlapperTests
         Assert.Equal(new[] { "Bob", "Carol", "Alice" }, Enumerable.Range(0, 3).Select(i => rows.GetChild(rows.childCount - 3 + i).GetChild(0).GetComponent<Text>().text));
         d.Send("Bob", "CmdStartCountdown");
         Assert.Equal("5", Game.Text("WaterfallStatus"));
+        d.Wait(2);
         d.Send("Bob", "CmdCancelCountdown");
         Assert.StartsWith("Countdown canceled.", Game.Text("WaterfallStatus"));
         d.Send("Bob", "CmdStartCountdown");
@@ -77,5 +81,12 @@ public class SlapperTests
         d.Click("Start waterfall");
         d.Click("Cancel waterfall");
         Assert.True(Game.Shown("WaterfallStart"));
+        // The second waterfall's timer starts afresh and counts every player's stop.
+        d.Click("Start waterfall");
+        d.Wait(5.2f);
+        Assert.Equal("00 : 00", Game.Text("DrinkTimer"));
+        d.Click("Stop drinking");
+        d.Wait(1.5f);
+        Assert.Equal("00 : 01", Game.Text("DrinkTimer"));
     }
 }
