@@ -60,6 +60,7 @@ public class UILobby : NetworkBehaviour
         // The game-start steps run in this order: the clients switch UI, seats are set, scene
         // objects are spawned, and then the turn is chosen. gameInProgress is set before the
         // placement RPC so rejoin logic treats later joins as in-game.
+        if (int.TryParse(LadyCountField.text, out int ladies)) numberOfLadies = ladies;
         RpcStartGame();
         PlacePlayers();
         FindObjectOfType<Spawner>().SpawnScriptObjects();
@@ -210,7 +211,8 @@ public class UILobby : NetworkBehaviour
         {
             return;
         }
-        lobbyPlayerCards[index].UpdatePlayerCard(newItem);
+        // An inactive player's card stays as OnDisconnected left it, until their guid comes back.
+        if (newItem.isActive) lobbyPlayerCards[index].UpdatePlayerCard(newItem);
         startGameButton.interactable = IsEveryoneReady();
         foreach (GameObject player in GameObject.FindGameObjectsWithTag("Player"))
         {

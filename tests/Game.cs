@@ -21,9 +21,11 @@ static class Game
     }
 
     /// <summary>Everyone ready, the game started with the turn at seat 0 (Alice), the cards dealt.</summary>
-    public static Driver Started(params string[] others)
+    public static Driver Started(params string[] others) => Start(Lobby(others), others);
+
+    /// <summary>The lobby's players get ready and the game starts as in Started.</summary>
+    public static Driver Start(Driver d, params string[] others)
     {
-        var d = Lobby(others);
         d.Click("Ready");
         foreach (var name in others) d.Send(name, "CmdSetReady");
         d.Click("Start game");

@@ -19,10 +19,23 @@ public class LobbyTests
         d.Disconnect("Bob");
         Assert.False(Game.Player("Bob").isActive);
         Assert.Equal("Waiting..", Game.Text("LobbyCard2/Name"));
+        d.Connect("Dave");
+        Assert.Equal("Waiting..", Game.Text("LobbyCard2/Name"));
         d.Connect("Bob", "guid-bob");
         Assert.True(Game.Player("Bob").isActive);
-        Assert.Equal(3, Game.TheLobby().playerList.Count);
+        Assert.Equal(4, Game.TheLobby().playerList.Count);
         Assert.Equal("Bob", Game.Text("LobbyCard2/Name"));
+    }
+
+    [Fact]
+    public void TheLadyCountFieldSetsHowManyLadiesThereAre()
+    {
+        var d = Game.Lobby("Bob");
+        d.Type("LadyCountField", "1");
+        Game.Start(d, "Bob");
+        Game.Draw(d, "HQ");
+        Game.Draw(d, "SQ");
+        Assert.Equal(new[] { false, true }, new[] { "Alice", "Bob" }.Select(n => Game.Player(n).isLady));
     }
 
     [Fact]
