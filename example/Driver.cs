@@ -76,6 +76,16 @@ public class Driver
         Engine.Frame();
     }
 
+    /// <summary>The mouse goes down on an object, moves to (x, y) and comes up.</summary>
+    public void Drag(string name, float x, float y)
+    {
+        var go = Find(name) ?? throw new ArgumentException("nothing to drag named " + name);
+        var pressed = Engine.Click(go.transform.position);
+        Engine.Frame();
+        Engine.Drag(pressed, new Vector3(x, y, 0));
+        Engine.Frame();
+    }
+
     static string Label(Button b) => b.GetComponentInChildren<Text>()?.text;
 
     /// <summary>Types into an input field, then ends the edit.</summary>
@@ -166,6 +176,7 @@ public class Driver
         switch (words[0])
         {
             case "click": Click(string.Join(" ", rest)); return true;
+            case "drag": Drag(rest[0], float.Parse(rest[1], CultureInfo.InvariantCulture), float.Parse(rest[2], CultureInfo.InvariantCulture)); return true;
             case "type": Type(rest[0], string.Join(" ", rest.Skip(1))); return true;
             case "wait": Wait(float.Parse(rest[0], CultureInfo.InvariantCulture)); return true;
             case "connect": Connect(rest[0], rest.Length > 1 ? rest[1] : null); return true;

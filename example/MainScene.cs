@@ -14,7 +14,7 @@ public static partial class Scenes
         BuildLobby();
 
         // ---- the table ----
-        Add<Camera>(Obj("Main Camera"));
+        Add<Camera>(Obj("Main Camera")).tag = "MainCamera";
         var sceneMgrObject = Obj("SceneMgr");
         var sceneMgr = Add<SceneMgr>(sceneMgrObject);
         sceneMgr.cardFaces = tableFaces;

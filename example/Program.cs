@@ -11,7 +11,7 @@ while ((line = Console.ReadLine()) != null)
     Console.WriteLine("> " + line);
     try
     {
-        if (!driver.Run(line)) Console.WriteLine("? lines: click NAME|LABEL, type FIELD TEXT, wait SECONDS, connect NAME [GUID], send PLAYER COMMAND [ARGS], disconnect PLAYER, screen");
+        if (!driver.Run(line)) Console.WriteLine("? lines: click NAME|LABEL, drag NAME X Y, type FIELD TEXT, wait SECONDS, connect NAME [GUID], send PLAYER COMMAND [ARGS], disconnect PLAYER, screen");
     }
     catch (Exception e)
     {

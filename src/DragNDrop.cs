@@ -2,7 +2,7 @@ using UnityEngine;
 using Mirror;
 
 /// <summary>
-/// Input on a table card: a click on a face-down card in the deck pile draws it.
+/// Input on a table card: a click on a face-down card in the deck pile draws it; a drag moves it.
 /// </summary>
 public class DragNDrop : MonoBehaviour
 {
@@ -14,6 +14,13 @@ public class DragNDrop : MonoBehaviour
         {
             PlayerManager.localPlayer.FlipCard(GetComponent<NetworkIdentity>().netId);
         }
+    }
+
+    private void OnMouseDrag()
+    {
+        Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        // The card keeps its z, so it stays at its depth on the table.
+        PlayerManager.localPlayer.CmdDragCard(GetComponent<NetworkIdentity>().netId, new Vector3(point.x, point.y, transform.position.z));
     }
 
     public void moveToDiscardPile(GameObject card)

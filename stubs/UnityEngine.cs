@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): not Unity. A plain object model with Unity's life
-// cycle (Awake, Start, Update, coroutines, OnMouseDown, OnDestroy), scenes built by functions and a
-// frame runner (Engine), with no rendering and no physics but a point test for 2D colliders. Only
-// the members the project's scripts call, plus Engine for the host (example/ and the tests).
+// cycle (Awake, Start, Update, coroutines, OnMouseDown, OnMouseDrag, OnDestroy), scenes built by
+// functions and a frame runner (Engine), with no rendering and no physics but a point test for 2D
+// colliders. Only the members the project's scripts call, plus Engine for the host (example/ and
+// the tests).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -343,6 +344,8 @@ namespace UnityEngine
     /// <summary>Screen and world coordinates are the same here.</summary>
     public class Camera : Behaviour
     {
+        /// <summary>The first enabled camera tagged MainCamera.</summary>
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
     }
 
@@ -564,6 +567,18 @@ namespace UnityEngine
             }
             EndOfFrame();
             return hit ? hit.collider.gameObject : null;
+        }
+
+        /// <summary>The held mouse moves to a world point: OnMouseDrag to the object that got OnMouseDown.</summary>
+        public static void Drag(GameObject pressed, Vector3 point)
+        {
+            Input.mousePosition = point;
+            if (pressed)
+            {
+                foreach (var b in pressed.components.OfType<Behaviour>().Where(b => b.enabled).ToList())
+                    Call(b, "OnMouseDrag");
+            }
+            EndOfFrame();
         }
     }
 }

@@ -69,6 +69,20 @@ public class TableTests
     }
 
     [Fact]
+    public void ADragMovesTheTopCardToThePointAndLeavesTheCardsUnderIt()
+    {
+        var d = Game.Started("Bob");
+        Game.Draw(d, "C2");
+        Game.Draw(d, "H2");
+        var top = TableCards().First(c => c.cardName == "H2").transform;
+        var z = top.position.z;
+        var others = TableCards().Where(c => c.transform != top).ToDictionary(c => c, c => c.transform.position);
+        d.Drag("H2", 3, 4);
+        Assert.Equal(new Vector3(3, 4, z), top.position);
+        Assert.All(others, o => Assert.Equal(o.Value, o.Key.transform.position));
+    }
+
+    [Fact]
     public void TwoAndABlackFiveMakeThePlayerInTurnDrink()
     {
         var d = Game.Started("Bob");
