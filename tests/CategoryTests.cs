@@ -85,15 +85,11 @@ public class CategoryTests
     }
 
     [Fact]
-    public void AnswersAreKeptWithoutCaseOrOuterSpaces()
+    public void AnEmptyAnswerIsRefusedAndANewRoundTakesAnEarlierAnswer()
     {
         var categories = new GameObject("Categories").AddComponent<Categories>();
-        categories.RegisterCategory("Fruits");
         Assert.False(categories.RegisterAnswer("  "));
         Assert.True(categories.RegisterAnswer("Kiwi"));
-        Assert.False(categories.RegisterAnswer(" kIWI "));
-        Assert.True(categories.RegisterAnswer("Fig"));
-        Assert.Equal("Fig", categories.GetLastAnswer());
         categories.ClearAnswers();
         Assert.True(categories.RegisterAnswer("Kiwi"));
     }

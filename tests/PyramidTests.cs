@@ -41,7 +41,8 @@ public class PyramidTests
     {
         var d = Game.Started("Bob");
         Game.Draw(d, "D10");
-        d.Send("Bob", "CmdSelectCard", Object.FindObjectsOfType<PyramidCardLogic>().First(c => c.getPosition() == 1).name, "1");
+        var first = Object.FindObjectsOfType<PyramidCardLogic>().First(c => c.getPosition() == 1);
+        d.Send("Bob", "CmdSelectCard", first.GetComponent<Mirror.NetworkIdentity>().netId.ToString(), "1");
         d.Send("Bob", "CmdMakePyramidChoice", "true");
         Assert.DoesNotContain(Object.FindObjectsOfType<PyramidCardLogic>(), c => c.GetComponent<Selectable>().faceUp);
         Play(d, Enumerable.Range(1, 15).ToArray());
