@@ -87,7 +87,7 @@ public class HorseRace : NetworkBehaviour
     [Server]
     public void SetupRace()
     {
-        raceWon = false;
+        
         deck = GenerateDeck();
 
         // Shuffle must run before RaceDeal, because the deal order decides which cards become

@@ -117,8 +117,7 @@ public class Pyramid : NetworkBehaviour
         Selectable selectable = selectedCard.GetComponent<Selectable>();
         selectable.NetworkfaceUp = true;
 
-        string suit = selectable.cardName.Substring(0, 1);
-        bool cardIsRed = suit == "H" || suit == "D";
+        bool cardIsRed = selectable.suit == "H" || selectable.suit == "D";
         if (cardIsRed != isRed)
         {
             drinks += RowDrinks(selectedPosition);

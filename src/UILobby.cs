@@ -57,10 +57,10 @@ public class UILobby : NetworkBehaviour
 
             return; // If an user that is not the host presses the button, nothing happens
         }
+        if (int.TryParse(LadyCountField.text, out int ladies)) numberOfLadies = ladies;
         // The game-start steps run in this order: the clients switch UI, seats are set, scene
         // objects are spawned, and then the turn is chosen. gameInProgress is set before the
         // placement RPC so rejoin logic treats later joins as in-game.
-        if (int.TryParse(LadyCountField.text, out int ladies)) numberOfLadies = ladies;
         RpcStartGame();
         PlacePlayers();
         FindObjectOfType<Spawner>().SpawnScriptObjects();

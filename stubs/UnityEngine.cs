@@ -560,23 +560,24 @@ namespace UnityEngine
         {
             Input.mousePosition = point;
             var hit = Physics2D.Raycast(point, Vector2.zero);
-            if (hit)
-            {
-                foreach (var b in hit.collider.gameObject.components.OfType<Behaviour>().Where(b => b.enabled).ToList())
-                    Call(b, "OnMouseDown");
-            }
-            EndOfFrame();
-            return hit ? hit.collider.gameObject : null;
+            var pressed = hit ? hit.collider.gameObject : null;
+            SendMouse(pressed, "OnMouseDown");
+            return pressed;
         }
 
         /// <summary>The held mouse moves to a world point: OnMouseDrag to the object that got OnMouseDown.</summary>
         public static void Drag(GameObject pressed, Vector3 point)
         {
             Input.mousePosition = point;
-            if (pressed)
+            SendMouse(pressed, "OnMouseDrag");
+        }
+
+        static void SendMouse(GameObject target, string message)
+        {
+            if (target)
             {
-                foreach (var b in pressed.components.OfType<Behaviour>().Where(b => b.enabled).ToList())
-                    Call(b, "OnMouseDrag");
+                foreach (var b in target.components.OfType<Behaviour>().Where(b => b.enabled).ToList())
+                    Call(b, message);
             }
             EndOfFrame();
         }
