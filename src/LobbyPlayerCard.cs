@@ -103,6 +103,7 @@ public class LobbyPlayerCard : MonoBehaviour
         {
             
             UpdatePortraitAvailability();            
+            CheckPortraitAvailability(currentPortraitIndex);
         }
     }
 
@@ -169,6 +170,7 @@ public class LobbyPlayerCard : MonoBehaviour
         previousButton.SetActive(true);
 
         UpdatePortraitAvailability();
+        CheckPortraitAvailability(currentPortraitIndex);
     }
 
     private void UpdatePortraitAvailability()

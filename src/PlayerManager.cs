@@ -308,6 +308,7 @@ public class PlayerManager : NetworkBehaviour
 		var lobby = GameObject.FindObjectOfType<UILobby>();
 		if (isClient) //actually needed for solo mode, but I don't feel like writing the code for it
 		{
+			lobby.playerList.Callback -= lobby.HandleLobbyPlayersStateChanged; // one subscription however many player objects start
 			lobby.playerList.Callback += lobby.HandleLobbyPlayersStateChanged;
 			for (var i = 0; i < lobby.playerList.Count; i++)
 			{

@@ -237,7 +237,7 @@ public class UILobby : NetworkBehaviour
         bool firstTimePlaying = true;
         // This finds the joining player's connection by netId. It can be null, and then the
         // TargetRpc below has no connection to target.
-        NetworkConnectionToClient tempNetworkConnection = NetworkServer.connections.Where(c => c.Value.identity.netId == netId).FirstOrDefault().Value;
+        NetworkConnectionToClient tempNetworkConnection = NetworkServer.connections.Where(c => c.Value.identity != null && c.Value.identity.netId == netId).FirstOrDefault().Value;
         for(var i = 0; i < playerList.Count; i++)
         {   
             foreach(string key in connectionToId.Keys)
@@ -270,9 +270,8 @@ public class UILobby : NetworkBehaviour
             playerList.Add(tempPlayerData);
             if(tempNetworkConnection != null)
             {
-                // Dictionary.Add throws if the key is already present. This branch is reached only
-                // when the guid was not already in playerList.
-                connectionToId.Add(guid, tempNetworkConnection );
+                // The guid can still be a key here when PlayerDisconnected dropped it from playerList.
+                connectionToId[guid] = tempNetworkConnection;
             }
             
             
@@ -651,6 +650,11 @@ public class UILobby : NetworkBehaviour
                 if (firstLady.Equals(new PlayerData()))
                 {
 
+                    firstLady = playerList[i];
+                }
+                else if(numberOfLadies == 1)
+                {
+                    RemoveLadyStatus(firstLady);
                     firstLady = playerList[i];
                 }
                 else if(numberOfLadies != 1)

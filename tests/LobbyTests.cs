@@ -1,5 +1,6 @@
 // Issue 3: the lobby.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,6 +16,8 @@ public class LobbyTests
         Assert.Equal(new[] { "Alice", "Bob", "Carol", "Waiting.." }, Enumerable.Range(1, 4).Select(i => Game.Text("LobbyCard" + i + "/Name")));
         Assert.True(Game.Shown("LobbyCard1/Edit"));
         Assert.False(Game.Shown("LobbyCard2/Edit"));
+        var callback = (System.Delegate)typeof(Mirror.SyncList<PlayerData>).GetField("Callback", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.TheLobby().playerList);
+        Assert.Single(callback.GetInvocationList());
 
         d.Disconnect("Bob");
         Assert.False(Game.Player("Bob").isActive);
@@ -36,6 +39,13 @@ public class LobbyTests
         Game.Draw(d, "HQ");
         Game.Draw(d, "SQ");
         Assert.Equal(new[] { false, true }, new[] { "Alice", "Bob" }.Select(n => Game.Player(n).isLady));
+
+        // A Lady's queen splits the role, but one Lady stays one: the second choice takes it.
+        Game.TheLobby().playerTurn = 1;
+        Game.Draw(d, "DQ");
+        d.Send("Bob", "CmdChooseLady", "Bob");
+        d.Send("Bob", "CmdChooseLady", "Alice");
+        Assert.Equal(new[] { true, false }, new[] { "Alice", "Bob" }.Select(n => Game.Player(n).isLady));
     }
 
     [Fact]
