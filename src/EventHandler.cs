@@ -1545,6 +1545,7 @@ public class EventHandler : NetworkBehaviour
         {
             if (howManyAgree > eventPlayerData.Count / 2)
             {
+                revoteStarted = false;
                 losingPlayers.Add(lastPlayer);
                 EventEnded("Categories");
                 return;
@@ -1682,7 +1683,7 @@ public class EventHandler : NetworkBehaviour
         {
             if (eventPlayerData[i].playerId == firstLady)
             {
-                losingPlayers.Add(eventPlayerData[i]);
+                losingPlayers.Insert(0, eventPlayerData[i]);
             }
             else if (eventPlayerData[i].playerId == secondLady)
             {
@@ -1974,7 +1975,11 @@ public class EventHandler : NetworkBehaviour
                 ProcessSnitching(false);
             }
 
-            snitchVoteInProgress = false;
+            if (everyoneDone)
+            {
+                snitchVoteInProgress = false;
+                revoteStarted = false;
+            }
         }
     }
 
@@ -1990,7 +1995,7 @@ public class EventHandler : NetworkBehaviour
             loserId = snitchPlayerId;
             statistics.UpdateStats(snitchPlayerId, "falseSnitching", snitchRuleAmount);
             announcementText = "The jury has deemed " + snitchTargetName + " not guilty. \r\n" + 
-                                " The snitch " + snitchName + " will drink 3 for fake news.";
+                                " The snitch " + snitchName + " will drink " + snitchRuleAmount * ruleBreakDrinks + " for fake news.";
             failMessage = "You were caught spreading fake news. Drink " + snitchRuleAmount * ruleBreakDrinks;
         }
         else

@@ -169,5 +169,17 @@ public class RulesTests
         d.Send("Bob", "CmdSnitchVote", "false");
         Assert.False(Object.FindObjectOfType<EventHandler>().snitchVoteInProgress);
         Assert.True(Game.Text("Header") == "You were caught spreading fake news. Drink 3" || Game.Text("AnnouncementText") == "Bob was deemed guilty. They get to drink 3");
+
+        // A revote that finds a majority ends it: the next tie is voted on again.
+        Accuse(d, "Bob", "2", "1");
+        d.Click("Agree");
+        d.Send("Bob", "CmdSnitchVote", "false");
+        d.Click("Agree");
+        d.Send("Bob", "CmdSnitchVote", "true");
+        d.Wait(5);
+        Accuse(d, "Bob", "2", "1");
+        d.Click("Agree");
+        d.Send("Bob", "CmdSnitchVote", "false");
+        Assert.Equal("The vote came to a tie. Revote has started!", Game.Text("Header"));
     }
 }
