@@ -105,6 +105,7 @@ public class UIButtons : MonoBehaviour
         _clickedButtonPos = gameObject.GetComponentInChildren<Text>().transform.position;
         // The height is 0 while the button is held and set to 15 once it is released in Update.
         _clickedButtonPos = new Vector3(_clickedButtonPos.x, 0, _clickedButtonPos.z);
+        gameObject.GetComponentInChildren<Text>().transform.position = _clickedButtonPos;
         _buttonIsHeld = true;
     }
 
@@ -116,6 +117,7 @@ public class UIButtons : MonoBehaviour
         if (_buttonIsHeld && !Input.GetMouseButton(0))
         {
             _clickedButtonPos = new Vector3(_clickedButtonPos.x, 15, _clickedButtonPos.z);
+            gameObject.GetComponentInChildren<Text>().transform.position = _clickedButtonPos;
             _buttonIsHeld = false;
         }
 
