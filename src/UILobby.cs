@@ -657,7 +657,7 @@ public class UILobby : NetworkBehaviour
                     RemoveLadyStatus(firstLady);
                     firstLady = playerList[i];
                 }
-                else if(numberOfLadies != 1)
+                else
                 {
                     
                     if(!firstLady.Equals(new PlayerData()) && secondLady.Equals(new PlayerData()))
